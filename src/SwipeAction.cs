@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Defines SwipeAction. Movement motion that the user can perform.
+/// </summary>
+public struct SwipeAction {
+	public SwipeDirection direction;
+    public Vector2 rawDirection;
+    public Vector2 startPosition;
+    public Vector2 endPosition;
+    public float startTime;
+    public float endTime;
+    public float duration;
+    public bool longPress;
+    public float distance;
+    public float longestDistance;
+
+    public override string ToString() {
+		return string.Format ("[SwipeAction: {0}, From {1}, To {2}, Delta {3}, Time {4:0.00}s]",
+		                      direction, rawDirection, startPosition, endPosition, duration);
+	}
+}
