@@ -1,0 +1,11 @@
+/// <summary>
+/// The way a swipe went, for SwipeAction.
+/// </summary>
+public enum SwipeDirection
+{
+    None,
+    Left,
+    Right,
+    Up,
+    Down
+}
