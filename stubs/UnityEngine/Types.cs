@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x, y);
+            return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", x, y);
         }
     }
 
@@ -306,7 +306,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return "Animator " + state + (triggers.Count > 0 ? " triggers: " + string.Join(",", triggers) : "");
+            return "Animator" + (state == "" ? "" : " " + state) + (triggers.Count > 0 ? " triggers: " + string.Join(",", triggers) : "");
         }
     }
 
