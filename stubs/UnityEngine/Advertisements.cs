@@ -1,5 +1,6 @@
 // Stand-in for Unity Ads (an ad service, not rebuilt), written from this project's calls: an ad is
-// always ready and plays at once to the end, unless a test's own call sets the next result.
+// always ready and plays at once to the end, unless a test's own call sets the next result. As with
+// the real service, the result comes after Show has returned (at the end of the frame).
 using System;
 
 namespace UnityEngine.Advertisements
@@ -32,7 +33,7 @@ namespace UnityEngine.Advertisements
             Debug.Log("Ad " + placementId + ": " + result);
             if (options != null && options.resultCallback != null)
             {
-                options.resultCallback(result);
+                EngineHost.AtEndOfFrame(() => options.resultCallback(result));
             }
         }
 

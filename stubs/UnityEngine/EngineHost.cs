@@ -28,6 +28,7 @@ namespace UnityEngine
         static readonly List<Routine> routines = new List<Routine>();
         static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        static readonly List<Action> endOfFrame = new List<Action>();
         static bool building;
         static int pendingScene = -1;
         static long frame;
@@ -104,6 +105,11 @@ namespace UnityEngine
                 }
             }
             StepRoutines();
+            foreach (Action action in new List<Action>(endOfFrame))
+            {
+                endOfFrame.Remove(action);
+                action();
+            }
             Input.mouseDown = false;
             Input.mouseUp = false;
             DestroyDue();
@@ -273,6 +279,14 @@ namespace UnityEngine
                 animator.triggers = new List<string>(animator.triggers);
             }
             return copy;
+        }
+
+        /// <summary>
+        /// For what answers after the call that asked for it, as a service does.
+        /// </summary>
+        internal static void AtEndOfFrame(Action action)
+        {
+            endOfFrame.Add(action);
         }
 
         internal static void ScheduleDestroy(Object target, float seconds)
