@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,7 @@ public static class Game
         start.RedirectStandardError = true;
         start.Environment["PERSISTENT_DATA_PATH"] = dataFolder ?? NewDataFolder();
         start.Environment.Remove("TIME_SERVER_URL");
+        start.Environment["RANDOM_SEED"] = "1";
         if (timeServer != null)
         {
             start.Environment["TIME_SERVER_URL"] = timeServer;
@@ -42,6 +44,7 @@ public static class Game
             var error = process.StandardError.ReadToEndAsync();
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            File.WriteAllText("/tmp/out-" + new StackTrace().GetFrame(1).GetMethod().Name, output);
             Assert.DoesNotContain("Exception", output);
             Assert.Equal("", error.Result);
             return output;
@@ -54,9 +57,39 @@ public static class Game
     public static void Boot(string dataFolder = null)
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataFolder ?? NewDataFolder());
+        Environment.SetEnvironmentVariable("RANDOM_SEED", "1");
         Scenes.Register();
         EngineHost.LoadScene(0);
         Run("wait 0.2");
+    }
+
+    /// <summary>
+    /// Starts the game inside the test process from a save holding what setup sets, as a game
+    /// played that far would.
+    /// </summary>
+    public static void BootFromSave(Action setup)
+    {
+        string folder = NewDataFolder();
+        Boot(folder);
+        setup();
+        new SaveData().Save();
+        Boot(folder);
+    }
+
+    /// <summary>
+    /// Commands that tap the object at this path n times.
+    /// </summary>
+    public static string Taps(string path, int n)
+    {
+        return new StringBuilder().Insert(0, "tap " + path + "\n", n).ToString();
+    }
+
+    /// <summary>
+    /// Commands that break n stones, ten taps each, waiting for the next one between.
+    /// </summary>
+    public static string MineStones(int n)
+    {
+        return new StringBuilder().Insert(0, Taps("MiningCanvas", 10) + "wait 1.1\n", n).ToString();
     }
 
     /// <summary>

@@ -126,9 +126,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Seeded from the RANDOM_SEED setting where it is set, so that a run can be repeated.
+    /// </summary>
     public static class Random
     {
-        static readonly System.Random generator = new System.Random();
+        static readonly System.Random generator = int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out int seed) ? new System.Random(seed) : new System.Random();
 
         /// <summary>
         /// The upper bound is excluded.
