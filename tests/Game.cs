@@ -111,6 +111,7 @@ public static class Game
         {
             Console.SetOut(console);
         }
+        File.AppendAllText("/tmp/run-out.txt", output.ToString());
         Assert.DoesNotContain("Exception", output.ToString());
         return output.ToString();
     }

@@ -1,53 +1,51 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Runtime.Loader;
+using Xunit;
 
 /// <summary>
-/// Runs a test's body inside the test process on fresh copies of the game and the stand-ins, so
-/// that the game's statics start as in a new process. For tests whose own calls must reach a
-/// stand-in (a paid purchase, a skipped ad) or set up a far-on save.
+/// Runs a test's body in a process of its own that plays the game inside itself, so that the game's
+/// statics start as in a new game. For tests whose own calls must reach a stand-in (a paid
+/// purchase, a skipped ad) or set up a far-on save.
 /// </summary>
 public static class Isolated
 {
-    private class GameContext : AssemblyLoadContext
+    /// <summary>
+    /// Runs the static method of this name on the type in a new process; its failure fails the test.
+    /// </summary>
+    public static void Run(Type type, string method)
     {
-        public GameContext() : base(isCollectible: true)
+        ProcessStartInfo start = new ProcessStartInfo("dotnet");
+        start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Tests.dll"));
+        start.ArgumentList.Add(type.FullName);
+        start.ArgumentList.Add(method);
+        start.RedirectStandardOutput = true;
+        start.RedirectStandardError = true;
+        start.Environment.Remove("TIME_SERVER_URL");
+        using (Process process = Process.Start(start))
         {
-        }
-
-        protected override Assembly Load(AssemblyName name)
-        {
-            string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-            if (name.Name == "TapTeamTroika" || name.Name == "UnityEngine" || name.Name == "Player" || name.Name == "Tests")
-            {
-                return LoadFromAssemblyPath(path);
-            }
-            return null;
+            var error = process.StandardError.ReadToEndAsync();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, output + error.Result);
         }
     }
 
     /// <summary>
-    /// Calls the static method of this name on the type, in its own copy of the game.
+    /// The entry point of that process: the type and method to run.
     /// </summary>
-    public static void Run(Type type, string method)
+    public static int Main(string[] args)
     {
-        GameContext context = new GameContext();
         try
         {
-            using (context.EnterContextualReflection())
-            {
-                Type copy = context.LoadFromAssemblyName(new AssemblyName("Tests")).GetType(type.FullName);
-                copy.GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
-            }
+            Type.GetType(args[0]).GetMethod(args[1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+            return 0;
         }
         catch (TargetInvocationException e)
         {
-            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-        }
-        finally
-        {
-            context.Unload();
+            Console.WriteLine(e.InnerException);
+            return 1;
         }
     }
 }
