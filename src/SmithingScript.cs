@@ -1380,7 +1380,7 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
 
         CheckSmithingAchievements(false);
 
-        transform.Find("UI/AchievementsPrefab/TextBackground/Text").GetComponent<TextMeshProUGUI>().text = "Mining Achievements: " + AchievementsUnlocked + "/30\nDMG Multiplier: x" + IdleNumber.StringVersionA(AchievementMultiplier);
+        transform.Find("UI/AchievementsPrefab/TextBackground/Text").GetComponent<TextMeshProUGUI>().text = "Smithing Achievements: " + AchievementsUnlocked + "/30\nDMG Multiplier: x" + IdleNumber.StringVersionA(AchievementMultiplier);
     }
 
     /// <summary>
