@@ -370,7 +370,7 @@ public class SaveData
         string destination = Application.persistentDataPath;
         string path = "/Saves/save.binary";
         //check for backup if the first save file fails
-        if (attemptNumber > 1 && attemptNumber <= 9)
+        if (attemptNumber >= 1 && attemptNumber <= 9)
         {
             path = "/Saves/backup_" + attemptNumber + ".binary";
         }
@@ -384,7 +384,7 @@ public class SaveData
                 if (clouddata == null)
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
-                    file = File.Open(destination + path, FileMode.Open);
+                    using (file = File.Open(destination + path, FileMode.Open))
                     data = (SaveData)formatter.Deserialize(file);
                 }
                 else
