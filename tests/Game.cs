@@ -44,7 +44,6 @@ public static class Game
             var error = process.StandardError.ReadToEndAsync();
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            File.WriteAllText("/tmp/out-" + new StackTrace().GetFrame(1).GetMethod().Name, output);
             Assert.DoesNotContain("Exception", output);
             Assert.Equal("", error.Result);
             return output;
@@ -111,7 +110,6 @@ public static class Game
         {
             Console.SetOut(console);
         }
-        File.AppendAllText("/tmp/run-out.txt", output.ToString());
         Assert.DoesNotContain("Exception", output.ToString());
         return output.ToString();
     }
