@@ -29,7 +29,8 @@ public class PersistenceTests
         string folder = Game.NewDataFolder();
         string played = Game.Play("wait 1\n" + Game.MineStones(10) + "wait 3\n" + Game.Taps("SmithingCanvas", 10) + "wait 1\n" + Game.Taps("CombatCanvas", 10)
             + "wait 1.5\n" + Game.Taps("CombatCanvas", 10) + "wait 1.5\nclick MiningCanvas ClickSettings\nwait 0.1\nset MiningCanvas/UI/Settings/MusicSlider Slider.value 0.3\n"
-            + "click MiningCanvas/UI/Settings MusicVolumeChange\nclick MiningCanvas ClickSettings\n" + Shows + "quit\n", folder);
+            + "click MiningCanvas/UI/Settings MusicVolumeChange\nclick MiningCanvas ClickSettings\npause\nresume\n" + Shows + "quit\n", folder);
+        Assert.Contains("SAVED\nXPText:", played);
         Assert.True(File.Exists(Path.Combine(folder, "Saves", "save.binary")));
         Assert.True(File.Exists(Path.Combine(folder, "Saves", "backup_1.binary")));
         string shown = played.Substring(played.IndexOf("XPText:"));
@@ -45,7 +46,10 @@ public class PersistenceTests
         Assert.EndsWith(shown, fallback);
 
         File.WriteAllText(Path.Combine(folder, "Saves", "save.binary"), "not a save");
-        File.Delete(Path.Combine(folder, "Saves", "backup_1.binary"));
+        foreach (string backup in Directory.GetFiles(Path.Combine(folder, "Saves"), "backup_*"))
+        {
+            File.Delete(backup);
+        }
         Assert.Contains("Save data not found - starting new game.", Game.Play("wait 1\nshow MiningCanvas/UI/XPText\n", folder));
     }
 
