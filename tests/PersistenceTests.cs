@@ -29,8 +29,7 @@ public class PersistenceTests
         string folder = Game.NewDataFolder();
         string played = Game.Play("wait 1\n" + Game.MineStones(10) + "wait 3\n" + Game.Taps("SmithingCanvas", 10) + "wait 1\n" + Game.Taps("CombatCanvas", 10)
             + "wait 1.5\n" + Game.Taps("CombatCanvas", 10) + "wait 1.5\nclick MiningCanvas ClickSettings\nwait 0.1\nset MiningCanvas/UI/Settings/MusicSlider Slider.value 0.3\n"
-            + "click MiningCanvas/UI/Settings MusicVolumeChange\nclick MiningCanvas ClickSettings\npause\nresume\n" + Shows + "quit\n", folder);
-        Assert.Contains("SAVED\nXPText:", played);
+            + "click MiningCanvas/UI/Settings MusicVolumeChange\nclick MiningCanvas ClickSettings\n" + Shows + "quit\n", folder);
         Assert.True(File.Exists(Path.Combine(folder, "Saves", "save.binary")));
         Assert.True(File.Exists(Path.Combine(folder, "Saves", "backup_1.binary")));
         string shown = played.Substring(played.IndexOf("XPText:"));
@@ -40,7 +39,8 @@ public class PersistenceTests
         Assert.EndsWith(shown, reloaded);
 
         File.WriteAllText(Path.Combine(folder, "Saves", "save.binary"), "not a save");
-        string fallback = Game.Play("wait 1\n" + Shows, folder);
+        string fallback = Game.Play("wait 1\npause\nresume\n" + Shows, folder);
+        Assert.Contains("SAVED\nXPText:", fallback);
         Assert.Contains("Load attempt 0\n", fallback);
         Assert.DoesNotContain("Save data not found", fallback);
         Assert.EndsWith(shown, fallback);
