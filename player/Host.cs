@@ -33,16 +33,16 @@ public static class Host
                     EngineHost.Run(ParseDouble(words[1]));
                     break;
                 case "click":
-                    Click(Active(words[1], output), words[2], Rest(line, 3), output);
+                    Click(Active(words[1]), words[2], Rest(line, 3), output);
                     break;
                 case "tap":
-                    Tap(Active(words[1], output));
+                    Tap(Active(words[1]));
                     break;
                 case "set":
-                    Set(Active(words[1], output), words[2], words[3], output);
+                    Set(Active(words[1]), words[2], words[3]);
                     break;
                 case "scroll":
-                    Active(words[1], output).GetComponent<ScrollRect>().onValueChanged.Invoke(new Vector2((float)ParseDouble(words[2]), 0f));
+                    Active(words[1]).GetComponent<ScrollRect>().onValueChanged.Invoke(new Vector2((float)ParseDouble(words[2]), 0f));
                     break;
                 case "swipe":
                     Swipe(words[1] == "right");
@@ -85,7 +85,7 @@ public static class Host
         }
     }
 
-    private static GameObject Active(string path, TextWriter output)
+    private static GameObject Active(string path)
     {
         GameObject target = EngineHost.FindPath(path);
         if (target == null)
@@ -143,7 +143,7 @@ public static class Host
     /// <summary>
     /// Sets a control, e.g. "Slider.value 0.3"; the control is added if the object has none yet.
     /// </summary>
-    private static void Set(GameObject target, string typeAndMember, string value, TextWriter output)
+    private static void Set(GameObject target, string typeAndMember, string value)
     {
         string[] parts = typeAndMember.Split('.');
         Type type = Array.Find(typeof(Component).Assembly.GetTypes(), t => t.Name == parts[0] && typeof(Component).IsAssignableFrom(t));
