@@ -33,7 +33,7 @@ public static class Host
                     EngineHost.Run(ParseDouble(words[1]));
                     break;
                 case "click":
-                    Click(Active(words[1]), words[2], Rest(line, 3), output);
+                    Click(Active(words[1]), words[2], Rest(line, words, 3), output);
                     break;
                 case "tap":
                     Tap(Active(words[1]));
@@ -291,9 +291,8 @@ public static class Host
     /// <summary>
     /// The line after its first count words, for a string argument.
     /// </summary>
-    private static string Rest(string line, int count)
+    private static string Rest(string line, List<string> words, int count)
     {
-        List<string> words = Split(line);
         int position = 0;
         for (int i = 0; i < count && i < words.Count; i++)
         {

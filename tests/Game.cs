@@ -9,8 +9,7 @@ using Xunit;
 
 /// <summary>
 /// Plays the game through the start: as a separate process, as the player does, or inside the
-/// test process where a test's own call must reach a stand-in. The game keeps its state in
-/// statics, so in-process tests only compare values before and after their own steps.
+/// process of a test run by Isolated, where a test's own call must reach a stand-in.
 /// </summary>
 public static class Game
 {

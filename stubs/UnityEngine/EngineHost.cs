@@ -233,7 +233,9 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             GameObject copy = CloneTree(source);
             copy.name = source.name + "(Clone)";
-            foreach (MonoBehaviour behaviour in Behaviours(copy, true))
+            List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+            AddActiveBehaviours(copy, behaviours);
+            foreach (MonoBehaviour behaviour in behaviours)
             {
                 Awake(behaviour);
             }
@@ -267,8 +269,7 @@ namespace UnityEngine
 
         static Component CloneComponent(Component source)
         {
-            MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-            Component copy = (Component)memberwiseClone.Invoke(source, null);
+            Component copy = source.Copy();
             if (copy is MonoBehaviour behaviour)
             {
                 behaviour.awoken = false;
@@ -402,17 +403,16 @@ namespace UnityEngine
             List<MonoBehaviour> list = new List<MonoBehaviour>();
             foreach (GameObject root in roots)
             {
-                list.AddRange(Behaviours(root, true));
+                AddActiveBehaviours(root, list);
             }
             return list;
         }
 
-        static List<MonoBehaviour> Behaviours(GameObject go, bool activeOnly)
+        static void AddActiveBehaviours(GameObject go, List<MonoBehaviour> list)
         {
-            List<MonoBehaviour> list = new List<MonoBehaviour>();
-            if (activeOnly && !go.active)
+            if (!go.active)
             {
-                return list;
+                return;
             }
             foreach (Component component in go.components)
             {
@@ -423,9 +423,8 @@ namespace UnityEngine
             }
             foreach (Transform child in go.transform.children)
             {
-                list.AddRange(Behaviours(child.owner, activeOnly));
+                AddActiveBehaviours(child.owner, list);
             }
-            return list;
         }
 
         static void Awake(MonoBehaviour behaviour)

@@ -225,6 +225,14 @@ namespace UnityEngine
         {
             return owner.GetComponent<T>();
         }
+
+        /// <summary>
+        /// A copy holding the same field values, for Instantiate.
+        /// </summary>
+        internal Component Copy()
+        {
+            return (Component)MemberwiseClone();
+        }
     }
 
     public class Behaviour : Component
