@@ -1877,19 +1877,19 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         {
             achievementsUnlocked++;
         }
+        if (GlobalData.CombatClicks > 999)
+        {
+            achievementsUnlocked++;
+        }
         if (GlobalData.CombatClicks > 4999)
         {
             achievementsUnlocked++;
         }
+        if (GlobalData.CombatClicks > 19999)
+        {
+            achievementsUnlocked++;
+        }
         if (GlobalData.CombatClicks > 99999)
-        {
-            achievementsUnlocked++;
-        }
-        if (GlobalData.CombatClicks > 999999)
-        {
-            achievementsUnlocked++;
-        }
-        if (GlobalData.CombatClicks > 9999999)
         {
             achievementsUnlocked++;
         }

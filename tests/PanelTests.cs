@@ -58,6 +58,16 @@ public class PanelTests
     }
 
     [Fact]
+    public void TheWarriorsCountUsesThePanelsTapTiers() => Isolated.Run(typeof(PanelTests), nameof(CountingCombatTaps));
+
+    private static void CountingCombatTaps()
+    {
+        Game.BootFromSave(() => GlobalData.CombatClicks = 20000);
+        string output = Game.Run("wait 1.5\nclick CombatCanvas ClickAchievements\nshow CombatCanvas/UI/AchievementsPrefab/TextBackground/Text\n");
+        Assert.Contains("Text: TextMeshProUGUI \"Combat Achievements: 4/30\\nDMG Multiplier: x1.8\"", output);
+    }
+
+    [Fact]
     public void AscensionResetsTheRunForPointsThatBuyBonusesAndCharacters() => Isolated.Run(typeof(PanelTests), nameof(Ascending));
 
     private static void Ascending()
