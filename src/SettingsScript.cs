@@ -25,9 +25,9 @@ public class SettingsScript : MonoBehaviour
 
         GlobalData.MusicVolume = musicValue;
 
-        SetMusicVolume();
-
         SetSoundLabels();   
+
+        SetMusicVolume();
     }
 
     /// <summary>

@@ -63,14 +63,14 @@ public class ServiceTests
         const string settings = "MiningCanvas/UI/Settings";
         string output = Game.Run("wait 1\n" + Game.MineStones(10) + "click MiningCanvas ClickSettings\nwait 0.1\nset " + settings + "/MusicSlider Slider.value 0.3\n"
             + "click " + settings + " MusicVolumeChange\nshow \"Music Audio Source\"\nshow " + settings + "/MusicText\nset " + settings + "/MusicSlider Slider.value 0.05\n"
-            + "click " + settings + " MusicVolumeChange\nshow " + settings + "/MusicText\nset " + settings + "/SESlider Slider.value 0.5\n"
+            + "click " + settings + " MusicVolumeChange\nshow " + settings + "/MusicText\nshow \"Music Audio Source\"\nset " + settings + "/SESlider Slider.value 0.5\n"
             + "click " + settings + " SoundEffectsVolumeChange 1\nshow " + settings + "/SEText\nclick MiningCanvas ClickUpgradeCart\nshow \"Sound Effect Audio Source\"\n"
             + "set " + settings + "/Dropdown Dropdown.value 1\nclick " + settings + " SetNumberStyle\nclick MiningCanvas ClickAchievements\n"
             + "show \"MiningCanvas/UI/AchievementsPrefab/Panel/ScrollPanel/Scroll View/Viewport/Achievement2/DataObject/ProgressText\"\n"
             + "set " + settings + "/Toggle Toggle.isOn true\nclick " + settings + " SetScreenRotation\nclick " + settings + " ClickMuteAll\nshow " + settings + "\n"
             + "show \"Music Audio Source\"\nquit\n");
         Assert.Contains("Music Audio Source: AudioSource volume=0.3 clip=MainTheme", output);
-        Assert.Contains("MusicText: TextMeshProUGUI \"Music Volume: 30\"\nMusicText: TextMeshProUGUI \"Music Volume: Off\"\n", output);
+        Assert.Contains("MusicText: TextMeshProUGUI \"Music Volume: 30\"\nMusicText: TextMeshProUGUI \"Music Volume: Off\"\nMusic Audio Source: AudioSource volume=0 ", output);
         Assert.Contains("SEText: TextMeshProUGUI \"Sound Effects Volume: 50\"\nSound Effect Audio Source: AudioSource volume=1 clip=none last=Bloop at 0.5", output);
         Assert.Contains("ProgressText: TextMeshProUGUI \"100 / 1e3\"", output);
         Assert.Contains("MusicSlider: Slider 0\n  SESlider: Slider 0\n  Dropdown: Dropdown 1\n  Toggle: Toggle on\n  MusicText: TextMeshProUGUI \"Music Volume: Off\"\n"
