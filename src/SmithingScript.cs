@@ -1765,9 +1765,9 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
 
         if (!smeltingOre)
         {
-            // SPS is 0 when the total auto level is below 1. The accumulator only grows when SPS >
-            // 0, which keeps 1 / SPS from being reached by growth alone.
-            if (SPS > 0)
+            // SPS is 0 when the total auto level is below 1; then 1 / SPS is never reached and only
+            // Auto Tap's half-second trigger below swings.
+            if (SPS > 0 || AutoSkillActive)
             {
                 secondsSinceAuto += Time.deltaTime;
                 if (AutoSkillActive)

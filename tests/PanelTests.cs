@@ -20,15 +20,16 @@ public class PanelTests
         string output = Game.Run("wait 1.5\nclick MiningCanvas ClickAutoTapSkill\nclick SmithingCanvas ClickAutoTapSkill\nclick CombatCanvas ClickAutoTapSkill\nwait 0.1\n"
             + "show MiningCanvas/UI/AutoClickSkill/Text\nshow MiningCanvas/UI/TripleDamageSkill\nshow SmithingCanvas/UI/AutoClickSkill/Text\nshow CombatCanvas/UI/AutoClickSkill/Text\n"
             + "show MiningCanvas/UI/XPText\nclick MiningCanvas ClickAutoTapSkill\nclick SmithingCanvas ClickAutoTapSkill\nclick CombatCanvas ClickAutoTapSkill\nwait 1\n"
-            + "show MiningCanvas/UI/AutoClickSkill/Text\nshow SmithingCanvas/UI/AutoClickSkill/Text\nshow CombatCanvas/UI/AutoClickSkill/Text\nwait 15\n"
+            + "show MiningCanvas/UI/AutoClickSkill/Text\nshow SmithingCanvas/UI/AutoClickSkill/Text\nshow CombatCanvas/UI/AutoClickSkill/Text\nwait 15\nshow SmithingCanvas/ItemProgressText\n"
             + "show MiningCanvas/UI/AutoClickSkill/Text\nshow SmithingCanvas/UI/AutoClickSkill/Text\nshow CombatCanvas/UI/AutoClickSkill/Text\n"
             + "click MiningCanvas ClickTripleDamageSkill\nclick MiningCanvas ClickTripleDamageSkill\nwait 12\ntap MiningCanvas\nshow MiningCanvas/MiningObject/ProgressText\n"
             + "show MiningCanvas/UI/TripleDamageSkill/Text\n");
         Assert.Contains("Text: TextMeshProUGUI \"READY!\"\nTripleDamageSkill\n", output);
         Assert.Contains("Text: Text \"Auto Tap\\n(READY!)\"\nText: Text \"Auto Tap\\n(READY!)\"\nXPText: Text \"XP: 10.1K\"", output);
         Assert.Contains("Text: TextMeshProUGUI \"(13s)\"\nText: Text \"Auto Tap\\nActive\\n(13s)\"\nText: Text \"Auto Tap\\nActive\\n(13s)\"", output);
-        // The warrior's active time stands still between enemies.
-        Assert.Contains("Text: TextMeshProUGUI \"(58s)\"\nText: Text \"Auto Tap\\n(58s)\"\nText: Text \"Auto Tap\\nActive\\n(2s)\"", output);
+        // The smith, with no auto-smith, hammers while Auto Tap runs; the warrior's active time
+        // stands still between enemies.
+        Assert.Contains("ItemProgressText: Text \"7 / 10\"\nText: TextMeshProUGUI \"(58s)\"\nText: Text \"Auto Tap\\n(58s)\"\nText: Text \"Auto Tap\\nActive\\n(3s)\"", output);
         Assert.Contains("ProgressText: Text \"3 / 10\"\nText: Text \"3x DMG\\nActive\\n(17s)\"", output);
     }
 
