@@ -567,6 +567,7 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
                 CurrentItem.metal = new Metal(0, false);
             }
         }
+        CurrentMetal = CurrentItem.metal;
 
         SmithingItemImage.sprite = CurrentItem.ItemSprite();
         // Family 1001 is left untinted white; every other family takes the metal's color.

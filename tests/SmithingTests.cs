@@ -32,6 +32,15 @@ public class SmithingTests
     }
 
     [Fact]
+    public void TheNextItemSmeltsAndTakesTheMetalItIsMadeOf()
+    {
+        string output = Game.Play("wait 1.5\n" + Game.MineStones(10) + "wait 5\nclick SmithingCanvas ClickNextMetal\nshow SmithingCanvas/ItemName\n"
+            + "show SmithingCanvas/Forge/Text\nwait 4\nshow SmithingCanvas/MetalsPanel/Text\n");
+        Assert.Contains("ItemName: Text \"Stone Potlid Shield\\n(Success: 40%, 3 Metal)\"\nText: Text \"Smelting Stone...\\n1 / 3\\n0%\"\n"
+            + "Text: Text \"Scrap: Inf.\\nStone: 7\"", output);
+    }
+
+    [Fact]
     public void UpgradesHoldingTheNextItemAndTheMap()
     {
         const string carousel = "\"SmithingCanvas/UI/Map/CarouselPanel/ScrollPanel/Scroll View\" ";
