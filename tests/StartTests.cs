@@ -46,10 +46,7 @@ public class StartTests
         StringBuilder commands = new StringBuilder("wait 1\nclick MiningCanvas ClickNextMetal\nclick MiningCanvas ClickUpgradePickaxe\nshow MiningCanvas/UI/PickaxeButton/FloatingText(Clone)\n");
         commands.Append("wait 2.6\nshow MiningCanvas/UI/PickaxeButton/FloatingText(Clone)\nshow MiningCanvas/PopupTextPrefab(Clone)\nwait 1\nshow MiningCanvas/PopupTextPrefab(Clone)\n");
         commands.Append("click MiningCanvas ClickNextMetal\nwait 1\nclick MiningCanvas/PopupTextPrefab(Clone) Tap\nwait 0.5\nshow MiningCanvas/PopupTextPrefab(Clone)\n");
-        for (int ore = 0; ore < 10; ore++)
-        {
-            commands.Append(new StringBuilder().Insert(0, "tap MiningCanvas\n", 10)).Append("wait 1.1\n");
-        }
+        commands.Append(Game.MineStones(10));
         commands.Append("show MiningCanvas/UI/AchievementMessage(Clone)\nwait 2\nshow MiningCanvas/UI/AchievementMessage(Clone)\n");
         string output = Game.Play(commands.ToString());
         Assert.Contains("FloatingText(Clone): Text \"Damage: 1\"; DestroyMe", output);
