@@ -17,6 +17,6 @@ public struct SwipeAction {
 
     public override string ToString() {
 		return string.Format ("[SwipeAction: {0}, From {1}, To {2}, Delta {3}, Time {4:0.00}s]",
-		                      direction, rawDirection, startPosition, endPosition, duration);
+		                      direction, startPosition, endPosition, rawDirection, duration);
 	}
 }
