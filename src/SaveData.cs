@@ -256,6 +256,8 @@ public class SaveData
             SmithingDoubleCooldown = SmithingScript.SecondsDoubleXPCooldown;
             SmithingTripleCooldown = SmithingScript.SecondsTripleDamageCooldown;
 
+            SmithingMetalTypesAvailable.Clear();
+            SmithingMetalCountsAvailable.Clear();
             foreach (ResourceManager.MetalCount mc in ResourceManager.metalCounts)
             {
                 SmithingMetalTypesAvailable.Add(mc.type);
@@ -375,7 +377,7 @@ public class SaveData
             path = "/Saves/backup_" + attemptNumber + ".binary";
         }
 
-        if (File.Exists(destination + path) || clouddata != null)
+        if ((attemptNumber <= 9 && File.Exists(destination + path)) || clouddata != null)
         {
             SaveData data;
             try
@@ -565,8 +567,8 @@ public class SaveData
             }
             catch (Exception)
             {
-                //try load a backup save file if there is an error loading the first (theorectically, should be 9 tries no backups)
-                if (attemptNumber < 9 && clouddata == null)
+                //try load a backup save file if there is an error loading the first; past the last backup, a new game starts
+                if (clouddata == null)
                 {
                     Debug.Log("Load attempt " + attemptNumber);
                     attemptNumber++;

@@ -51,6 +51,14 @@ public class PersistenceTests
             File.Delete(backup);
         }
         Assert.Contains("Save data not found - starting new game.", Game.Play("wait 1\nshow MiningCanvas/UI/XPText\n", folder));
+
+        // The save and every backup, up to the last, unreadable: a new game all the same.
+        File.WriteAllText(Path.Combine(folder, "Saves", "save.binary"), "not a save");
+        for (int i = 1; i <= 9; i++)
+        {
+            File.WriteAllText(Path.Combine(folder, "Saves", "backup_" + i + ".binary"), "not a save");
+        }
+        Assert.Contains("Save data not found - starting new game.\nUnable to get internet time.\nXPText: Text \"XP: 0\"", Game.Play("wait 1\nshow MiningCanvas/UI/XPText\n", folder));
     }
 
     [Fact]
@@ -78,7 +86,11 @@ public class PersistenceTests
     {
         Game.Boot();
         Game.Run("wait 1\n" + Game.MineStones(3));
-        byte[] bytes = new SaveData().GetSaveData();
+        ResourceManager.AddMetal(1, 7);
+        // A caller that keeps its SaveData saves the same stock each time.
+        SaveData kept = new SaveData();
+        kept.GetSaveData();
+        byte[] bytes = kept.GetSaveData();
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Saves", "save.binary")));
         Game.Run(Game.MineStones(2));
         Assert.Equal(5.1, MiningScript.XP, 6);
@@ -88,6 +100,7 @@ public class PersistenceTests
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", other);
         new SaveData().LoadFromFile(bytes);
         Assert.Equal(3.06, MiningScript.XP, 6);
+        Assert.Equal(7, ResourceManager.GetMetalCount(1));
         Assert.True(File.Exists(Path.Combine(other, "Saves", "save.binary")));
         string output = Game.Run("wait 0.1\nshow MiningCanvas/UI/XPText\n");
         Assert.True(before != GameObject.Find("MiningCanvas"));
