@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine.SceneManagement;
 using System;
+using System.Text.RegularExpressions;
 
 
 [Serializable]
@@ -386,12 +387,14 @@ public class SaveData
                 if (clouddata == null)
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new SavedTypes();
                     using (file = File.Open(destination + path, FileMode.Open))
                     data = (SaveData)formatter.Deserialize(file);
                 }
                 else
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new SavedTypes();
                     using (System.IO.MemoryStream stream = new System.IO.MemoryStream(clouddata))
                     {
                         data = (SaveData)formatter.Deserialize(stream);
@@ -609,6 +612,32 @@ public class SaveData
         }
        
        
+    }
+
+    /// <summary>
+    /// Lets a save's bytes, from a file or the cloud, make only the types a save holds, whichever
+    /// build wrote them; any other type fails the load.
+    /// </summary>
+    private class SavedTypes : SerializationBinder
+    {
+        private static readonly Type[] Saved = { typeof(SaveData), typeof(List<double>), typeof(List<int>), typeof(List<string>) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (Type type in Saved)
+            {
+                if (WithoutAssembly(type.FullName) == WithoutAssembly(typeName))
+                {
+                    return type;
+                }
+            }
+            throw new SerializationException("Not part of a save: " + typeName);
+        }
+
+        private static string WithoutAssembly(string typeName)
+        {
+            return Regex.Replace(typeName, ",[^\\[\\]]*", "");
+        }
     }
 
 }
