@@ -186,7 +186,6 @@ public class SaveData
     public void Save()
     {
         Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
-        Debug.Log("SAVED");
         try {
             dateTime = GlobalData.dateTimeAtSceneLoad.AddSeconds(Time.timeSinceLevelLoad);
             timeSynced = IdleTime.TimeSet();
@@ -355,12 +354,12 @@ public class SaveData
                 formatter.Serialize(file2, this);
                 file2.Close();
             }
-            
+            Debug.Log("SAVED");
         }
         
         catch (Exception e)
         {
-            Debug.Log(e.ToString());
+            Debug.LogError("Not saved: " + e);
         }
         
         
