@@ -129,9 +129,9 @@ public class MiningMapScript : MonoBehaviour
                 // Element i sits at normalized position i/(Count-1); with one element this divides
                 // by zero.
                 float spacing = (1.0f) / (MiningElements.Count - 1);
-                // Height shrinks with the square of distance from centre: 5 elements (spacing .25)
-                // at offset .1 gives (22.3)^2 ≈ 497, more than the full 223 height.
-                float factor = Mathf.Pow(223f * Math.Abs(currentValue - i * spacing),2);
+                // Height shrinks with the square of distance from centre, counted in spacings: one
+                // spacing away keeps three quarters of the full 223 height, two would keep nothing.
+                float factor = 223f * Mathf.Pow(Math.Abs(currentValue - i * spacing) / (2 * spacing),2);
                 MiningElements[i].GetComponent<RectTransform>().sizeDelta = new Vector2(156f, 223f - factor);
             }
         }
@@ -139,8 +139,8 @@ public class MiningMapScript : MonoBehaviour
 
     private int CurrentElementIndex()
     {
-        // Example with 5 elements: value .4 gives (.4 + .1) * 4 = 2, so the third element.
-        return (int)((currentValue + (.5 / MiningElements.Count)) * (MiningElements.Count - 1));
+        // Example with 5 elements: value .4 gives (.4 + .125) * 4 = 2.1, so the third element.
+        return (int)((currentValue + (.5 / (MiningElements.Count - 1))) * (MiningElements.Count - 1));
     }
 
     void Start()

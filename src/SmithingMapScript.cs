@@ -226,9 +226,9 @@ public class SmithingMapScript : MonoBehaviour
                 // Size it appropriately
                 float tempValue = 1.0f / (SmithingElements.Count - 1);
 
-                // Height shrinks with the square of distance from the scroll value: at 0.1 away
-                // with full height 223, it loses (22.3)^2 ≈ 497, which exceeds the height itself.
-                float sizeDiff = Mathf.Pow((223f * Mathf.Abs(currentValue - (i * tempValue))), 2.0f);
+                // Height shrinks with the square of distance from the scroll value, counted in
+                // spacings: one spacing away keeps three quarters of the full 223 height.
+                float sizeDiff = 223f * Mathf.Pow((Mathf.Abs(currentValue - (i * tempValue)) / (2 * tempValue)), 2.0f);
 
                 SmithingElements[i].GetComponent<RectTransform>().sizeDelta = new Vector2(156f, 223f - sizeDiff);
             }
@@ -236,11 +236,11 @@ public class SmithingMapScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps the scroll position to an item index, e.g. 5 items at 0.6 give (0.6 + 0.1) * 4 = 2.8,
-    /// truncated to 2.
+    /// Maps the scroll position to the nearest item index, e.g. 5 items at 0.6 give
+    /// (0.6 + 0.125) * 4 = 2.9, truncated to 2.
     /// </summary>
     private int CurrentElementIndex()
     {
-        return (int)(((currentValue) + (0.5 / SmithingElements.Count)) * (SmithingElements.Count - 1));
+        return (int)(((currentValue) + (0.5 / (SmithingElements.Count - 1))) * (SmithingElements.Count - 1));
     }
 }

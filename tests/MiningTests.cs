@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -72,5 +73,21 @@ public class MiningTests
         Assert.Contains("InfoPanel\n  Name: TextMeshProUGUI \"???\"\n  HP: TextMeshProUGUI \"???\"\n  Defense: TextMeshProUGUI \"5\"", output);
         Assert.Contains("MineButton (inactive)", output);
         Assert.Contains("Text: TextMeshProUGUI \"Stone\\n(DEF: 0)\"\nMap (inactive)", output);
+    }
+
+    [Fact]
+    public void TheMapCarouselShrinksTheOresBesideTheCentreWithoutTurningThemOver() => Isolated.Run(typeof(MiningTests), nameof(ScrollingTheMap));
+
+    private static void ScrollingTheMap()
+    {
+        Game.Boot();
+        // Nearer the eleventh of the 22 ores than the twelfth: the tenth, one and a half ores away,
+        // is resized too.
+        Game.Run("wait 1\nclick MiningCanvas ClickMap\nwait 0.1\nscroll \"MiningCanvas/UI/Map/CarouselPanel/ScrollPanel/Scroll View\" 0.4976\n");
+        foreach (string metal in new[] { "Metal10", "Metal11", "Metal12" })
+        {
+            Transform element = GameObject.Find("MiningCanvas").transform.Find("UI/Map/CarouselPanel/ScrollPanel/Scroll View/Viewport/" + metal);
+            Assert.InRange(element.GetComponent<RectTransform>().sizeDelta.y, 1f, 223f);
+        }
     }
 }
