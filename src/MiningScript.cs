@@ -1231,6 +1231,7 @@ public class MiningScript : MonoBehaviour, IPointerClickHandler
         SetXPText();
         SetSkillText();
         SetCartText();
+        SetCartOres();
         CheckMiningAchievements(false);
         // These exact counts match the ascension tiers 1, 5, 25, 100 and 1000 above.
         if (GlobalData.MiningAscensions == 1d || GlobalData.MiningAscensions == 5d || GlobalData.MiningAscensions == 25d || GlobalData.MiningAscensions == 100d || GlobalData.MiningAscensions == 1000d)
