@@ -679,8 +679,8 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
     }
     /// <summary>
     /// Ascending resets per-run levels, skills and XP for the chosen smith but keeps the global
-    /// counters. smeltingOre is cleared before SetNewEquipment, so ingots already smelted are
-    /// returned to stock instead of lost.
+    /// counters. smeltingOre is cleared before SetNewEquipment, so the ingots of a finished smelt,
+    /// already taken from stock, are returned to it instead of lost.
     /// </summary>
     public void Ascend(int chosenCharacterIndex)
     {
@@ -705,7 +705,11 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
         CurrentRunXPSpent = 0;
         CharacterIndex = chosenCharacterIndex;
         CurrentItemType = 1;
-        CurrentMetal = new Metal(0, false);
+        // A smelt still running has taken nothing from stock, so it has nothing to return.
+        if (oreSmelted < CurrentItem.MetalRequired)
+        {
+            CurrentMetal = new Metal(0, false);
+        }
         SetNewEquipment();
         SetForgeText();
         SetValues();
@@ -1076,6 +1080,7 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
                 AddXP(CurrentItem.SmithingXP());
             }
             SetButtonColors();
+            SetButtons();
             // Quality is cleared before the next smelt starts; the fighter's copy already holds
             // the bonus.
             CurrentItem.bonus = 0;
@@ -1811,12 +1816,11 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
                 }
             }
 
-            // FreeSmelts > 0 finishes one ingot per frame regardless of the timer. The subtraction
-            // below still runs, so secondsForSmelt can go negative and the next paid ingot then
-            // needs extra time.
+            // FreeSmelts > 0 finishes one ingot per frame regardless of the timer, and takes no
+            // smelting time from it.
             if (secondsForSmelt >= CurrentMetal.secondsPerSmelt || FreeSmelts > 0)
             {
-                secondsForSmelt -= CurrentMetal.secondsPerSmelt;
+                secondsForSmelt -= FreeSmelts > 0 ? 0 : CurrentMetal.secondsPerSmelt;
                 oreSmelted += 1;
 
                 if(FreeSmelts > 0)
