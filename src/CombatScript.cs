@@ -2009,8 +2009,12 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         {
             achievementsUnlocked++;
         }
-        // On first load the stored count is only refreshed by later calls. Any later increase
+        // On first load the count is stored without lighting the button. Any later increase
         // marks an achievement as pending and lights the button. The count only ever rises here.
+        if (firstLoad)
+        {
+            AchievementsUnlocked = achievementsUnlocked;
+        }
         if (!firstLoad && AchievementsUnlocked < achievementsUnlocked)
         {
             AchievementPending = true;

@@ -1085,8 +1085,12 @@ public class MiningScript : MonoBehaviour, IPointerClickHandler
         }
 
 
-        // AchievementsUnlocked starts at 0 and the first-load call does not set it. After a load,
-        // the first later check treats every reached tier as new and flashes the button once.
+        // The first-load call takes the tiers already reached as seen, so a later check flashes
+        // the button only for a tier reached since.
+        if (firstLoad)
+        {
+            AchievementsUnlocked = achCount;
+        }
         if (!firstLoad && AchievementsUnlocked < achCount)
         {
             AchievementPending = true;

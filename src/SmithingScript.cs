@@ -1391,8 +1391,8 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Counts met tiers over six rows of five thresholds, 30 in all. Each counts 0.2 toward the
-    /// damage multiplier: 10 met gives ×3. On first load the count is not stored, so
-    /// AchievementsUnlocked stays at its start value and a later check shows the notice again.
+    /// damage multiplier: 10 met gives ×3. On first load the count is stored without the notice,
+    /// so a later check shows it only for a tier met since.
     /// </summary>
     private void CheckSmithingAchievements(bool firstLoad)
     {
@@ -1470,6 +1470,10 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
         if (GlobalData.AllTimeHighSmithingDPS > 99999)
             count++;
 
+        if (firstLoad)
+        {
+            AchievementsUnlocked = count;
+        }
         if (firstLoad == false && AchievementsUnlocked < count)
         {
             AchievementPending = true;
