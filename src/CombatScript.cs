@@ -810,11 +810,15 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         {
             DMGSkillButton.gameObject.SetActive(false);
             AutoSkillText.text = "Auto Tap\n100 XP";
-            // Until a skill is unlocked, its shine means "affordable" rather than "ready". Once
-            // lit, it is not switched off here if XP later drops.
+            // Until a skill is unlocked, its shine means "affordable" rather than "ready", and
+            // goes out if XP drops below the price.
             if (XP >= 100)
             {
                 AutoSkillShine.gameObject.SetActive(true);
+            }
+            else
+            {
+                AutoSkillShine.gameObject.SetActive(false);
             }
         }
 
@@ -846,6 +850,10 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
             {
                 DMGSkillShine.gameObject.SetActive(true);
             }
+            else
+            {
+                DMGSkillShine.gameObject.SetActive(false);
+            }
         }
 
         if (DoubleXPSkillUnlocked)
@@ -873,6 +881,10 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
             if (XP >= 1000000)
             {
                 XPSkillShine.gameObject.SetActive(true);
+            }
+            else
+            {
+                XPSkillShine.gameObject.SetActive(false);
             }
         }
     }

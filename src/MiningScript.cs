@@ -429,11 +429,14 @@ public class MiningScript : MonoBehaviour, IPointerClickHandler
         {
             DMGSkillButton.gameObject.SetActive(false);
             AutoSkillText.text = $"Unlock\n100 XP";
-            // While a skill is locked, its shine is turned on when it becomes affordable, but it
-            // is not turned off here when it stops being affordable.
+            // While a skill is locked, its shine is on while it is affordable.
             if (XP >= 100d)
             {
                 AutoSkillShine.gameObject.SetActive(true);
+            }
+            else
+            {
+                AutoSkillShine.gameObject.SetActive(false);
             }
         }
         if (TripleDamageSkillUnlocked)
@@ -462,6 +465,10 @@ public class MiningScript : MonoBehaviour, IPointerClickHandler
             {
                 DMGSkillShine.gameObject.SetActive(true);
             }
+            else
+            {
+                DMGSkillShine.gameObject.SetActive(false);
+            }
         }
         if (DoubleXPSkillUnlocked)
         {
@@ -486,6 +493,10 @@ public class MiningScript : MonoBehaviour, IPointerClickHandler
             if (XP >= 1000000d)
             {
                 XPSkillShine.gameObject.SetActive(true);
+            }
+            else
+            {
+                XPSkillShine.gameObject.SetActive(false);
             }
         }
     }

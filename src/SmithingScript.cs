@@ -381,11 +381,14 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
             DMGSkillButton.gameObject.SetActive(false);
             AutoSkillText.text = "Auto Tap\n100 XP";
 
-            // Before unlocking, the shine is only switched on when the price is affordable. It is
-            // never switched off here, so it stays lit after XP drops below the price.
+            // Before unlocking, the shine is on only while the price is affordable.
             if(XP >= 100)
             {
                 AutoSkillShine.gameObject.SetActive(true);
+            }
+            else
+            {
+                AutoSkillShine.gameObject.SetActive(false);
             }
         }
 
@@ -417,6 +420,10 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
             {
                 DMGSkillShine.gameObject.SetActive(true);
             }
+            else
+            {
+                DMGSkillShine.gameObject.SetActive(false);
+            }
         }
 
         if (DoubleXPSkillUnlocked)
@@ -444,6 +451,10 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
             if (XP >= 1000000)
             {
                 XPSkillShine.gameObject.SetActive(true);
+            }
+            else
+            {
+                XPSkillShine.gameObject.SetActive(false);
             }
         }
     }
