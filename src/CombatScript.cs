@@ -2489,9 +2489,9 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
                 if (SecondsAutoSkillCooldown > 0)
                 {
                     SecondsAutoSkillCooldown -= Time.deltaTime;
-                    if (SecondsDoubleXPCooldown <= 0)
+                    if (SecondsAutoSkillCooldown <= 0)
                     {
-                        DoubleXPImage.color = new Color(1, 1, 1, 1f);
+                        AutoClickButtonImage.color = new Color(1, 1, 1, 1f);
                     }
                 }
             }
@@ -2507,7 +2507,7 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
 
                     if (SecondsTripleDamageLeft <= 0)
                     {
-                        AutoClickButtonImage.color = new Color(1, 1, 1, 0.5f);
+                        TripleDamageImage.color = new Color(1, 1, 1, 0.5f);
                         TripleDamageActive = false;
                         SecondsTripleDamageCooldown = 180;
                     }
@@ -2516,9 +2516,9 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
                 if (SecondsTripleDamageCooldown > 0)
                 {
                     SecondsTripleDamageCooldown -= Time.deltaTime;
-                    if (SecondsDoubleXPCooldown <= 0)
+                    if (SecondsTripleDamageCooldown <= 0)
                     {
-                        DoubleXPImage.color = new Color(1, 1, 1, 1f);
+                        TripleDamageImage.color = new Color(1, 1, 1, 1f);
                     }
                 }
             }
@@ -2533,7 +2533,7 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
 
                     if (SecondsDoubleXPLeft <= 0)
                     {
-                        AutoClickButtonImage.color = new Color(1, 1, 1, 0.5f);
+                        DoubleXPImage.color = new Color(1, 1, 1, 0.5f);
                         DoubleXPActive = false;
                         SecondsDoubleXPCooldown = 300;
                     }
