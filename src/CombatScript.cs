@@ -1615,27 +1615,27 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         }
         else if (index == 7)
         {
-            if (GlobalData.AllTimeHighCombatLevel > 10988 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 5"))
+            if (GlobalData.AllTimeHighCombatLevel > 11000 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 5"))
             {
                 GlobalData.AchievementsUnlockedNames.Add("Combat Level 5");
             }
             else
-            if (GlobalData.AllTimeHighCombatLevel > 5488 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 4"))
+            if (GlobalData.AllTimeHighCombatLevel > 5500 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 4"))
             {
                 GlobalData.AchievementsUnlockedNames.Add("Combat Level 4");
             }
             else
-            if (GlobalData.AllTimeHighCombatLevel > 1088 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 3"))
+            if (GlobalData.AllTimeHighCombatLevel > 1100 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 3"))
             {
                 GlobalData.AchievementsUnlockedNames.Add("Combat Level 3");
             }
             else
-            if (GlobalData.AllTimeHighCombatLevel > 538 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 2"))
+            if (GlobalData.AllTimeHighCombatLevel > 550 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 2"))
             {
                 GlobalData.AchievementsUnlockedNames.Add("Combat Level 2");
             }
             else
-            if (GlobalData.AllTimeHighCombatLevel > 98 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 1"))
+            if (GlobalData.AllTimeHighCombatLevel > 110 && !GlobalData.AchievementsUnlockedNames.Contains("Combat Level 1"))
             {
                 GlobalData.AchievementsUnlockedNames.Add("Combat Level 1");
             }
@@ -1819,9 +1819,9 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         SetAchievement(unlocked, 7, 1, "Combat Level 1", "Reach Level 10.", GlobalData.AllTimeHighCombatLevel / 11d, 10);
 
         CheckCombatAchievements(false);
-        // The counter is shown out of 30: six categories with five tiers each. The text matches
+        // The counter is shown out of 35: seven categories with five tiers each. The text matches
         // the multiplier that CheckCombatAchievements just set.
-        transform.Find("UI/AchievementsPrefab/TextBackground/Text").transform.GetComponent<TextMeshProUGUI>().text = "Combat Achievements: " + AchievementsUnlocked + "/30" + "\nDMG Multiplier: x" + IdleNumber.StringVersionA(AchievementMultiplier);
+        transform.Find("UI/AchievementsPrefab/TextBackground/Text").transform.GetComponent<TextMeshProUGUI>().text = "Combat Achievements: " + AchievementsUnlocked + "/35" + "\nDMG Multiplier: x" + IdleNumber.StringVersionA(AchievementMultiplier);
     }
 
     private void AddSkillCount()
@@ -1934,19 +1934,19 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         {
             achievementsUnlocked++;
         }
-        if (types > 8)
+        if (types > 7)
         {
             achievementsUnlocked++;
         }
-        if (types > 15)
+        if (types > 14)
         {
             achievementsUnlocked++;
         }
-        if (types > 25)
+        if (types > 24)
         {
             achievementsUnlocked++;
         }
-        if (types > 35)
+        if (types > 34)
         {
             achievementsUnlocked++;
         }

@@ -51,7 +51,7 @@ public class PanelTests
         Assert.Contains("NameLabel: TextMeshProUGUI \"Tap to mine 1k times.\"\n    ProgressText: TextMeshProUGUI \"100 / 1K\"\n    Star1: Image white\n", output);
         Assert.Contains("Text: TextMeshProUGUI \"Mining Achievements: 1/30\\nDMG Multiplier: x1.2\"", output);
         Assert.Contains("Text: TextMeshProUGUI \"Smithing Achievements: 1/30\\nDMG Multiplier: x1.2\"", output);
-        Assert.Contains("Text: TextMeshProUGUI \"Combat Achievements: 1/30\\nDMG Multiplier: x1.2\"", output);
+        Assert.Contains("Text: TextMeshProUGUI \"Combat Achievements: 1/35\\nDMG Multiplier: x1.2\"", output);
         Assert.Equal(3, output.Split("  Image\n    Button\n").Length - 1);
         Assert.Equal(3, output.Split("Button (inactive)\nAchievementMessage(Clone)").Length - 1);
         Assert.Contains("Text: TextMeshProUGUI \"1.2 DMG\"\n", output);
@@ -65,7 +65,7 @@ public class PanelTests
     {
         Game.BootFromSave(() => GlobalData.CombatClicks = 20000);
         string output = Game.Run("wait 1.5\nclick CombatCanvas ClickAchievements\nshow CombatCanvas/UI/AchievementsPrefab/TextBackground/Text\n");
-        Assert.Contains("Text: TextMeshProUGUI \"Combat Achievements: 4/30\\nDMG Multiplier: x1.8\"", output);
+        Assert.Contains("Text: TextMeshProUGUI \"Combat Achievements: 4/35\\nDMG Multiplier: x1.8\"", output);
     }
 
     [Fact]
