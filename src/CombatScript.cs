@@ -2348,7 +2348,7 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
                 // the skip is not unlocked, the check repeats every frame until one is.
                 if (secondsSinceAdShown >= secondsPerAdCheck)
                 {
-                    if (AdScript.AdReady() || GlobalData.MiningAdSkipUnlocked)
+                    if (AdScript.AdReady() || GlobalData.CombatAdSkipUnlocked)
                     {
                         double rand = UnityEngine.Random.Range(0f, 1f);
 
@@ -2362,7 +2362,7 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
                         }
                         else
                         {
-                            float skillRand = UnityEngine.Random.Range(1f, 1f);
+                            float skillRand = UnityEngine.Random.Range(0f, 1f);
                             if ((AutoSkillUnlocked && SecondsAutoSkillCooldown > 60) || (DoubleXPSkillUnlocked && SecondsDoubleXPCooldown > 60) || (TripleDamageSkillUnlocked && SecondsTripleDamageCooldown > 60))
                             {
                                 if(skillRand < 0.4)

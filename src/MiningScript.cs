@@ -1773,10 +1773,8 @@ public class MiningScript : MonoBehaviour, IPointerClickHandler
                                 DoubleXPSkillUnlocked && SecondsDoubleXPCooldown > 60d ||
                                 TripleDamageSkillUnlocked && SecondsTripleDamageCooldown > 60d;
 
-                            // Range(1f, 1f) always returns 1, so this comparison is never true and
-                            // the skills offer is never chosen from here. The skills reward is
-                            // reachable only if AdType was already ADTYPESKILLS.
-                            bool canHaveSkillsReward = somethingOnCooldown && UnityEngine.Random.Range(1f, 1f) < 0.4f;
+                            // With a skill on a long cooldown, 40% of these offers reset the skills.
+                            bool canHaveSkillsReward = somethingOnCooldown && UnityEngine.Random.Range(0f, 1f) < 0.4f;
 
                             if (canHaveSkillsReward == false)
                             {

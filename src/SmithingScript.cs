@@ -1616,9 +1616,8 @@ public class SmithingScript : MonoBehaviour, IPointerClickHandler
                             bool skillsAdChosen = false;
                             if ((AutoSkillUnlocked && SecondsAutoSkillCooldown > 60) || (DoubleXPSkillUnlocked && SecondsDoubleXPCooldown > 60) || (TripleDamageSkillUnlocked && SecondsTripleDamageCooldown > 60))
                             {
-                                // Random.Range(1f, 1f) always returns 1, so this test never passes
-                                // and the skills banner is never picked here.
-                                if(UnityEngine.Random.Range(1f, 1f) < .4f)
+                                // 40% of these banners then offer to finish the skill cooldowns.
+                                if(UnityEngine.Random.Range(0f, 1f) < .4f)
                                 {
                                     AdType = AD_TYPE_SKILLS;
                                     AdBannerText.text = "View an Ad. Complete all skill cooldowns!\n" + IdleNumber.FormatTime(30 - secondsCurrentAdShown) + "s...";
