@@ -374,6 +374,7 @@ public class AscendScript : MonoBehaviour {
 				CombatScript.CharIndex = charIndex;
 
 				transform.parent.parent.Find ("HeroPanel/Hero(Clone)").transform.GetComponent <Animator> ().Play ("WarriorAscend", -1, 0f);
+				SetCharacter (charIndex);
 				JustClose ();
 			break;
 		}

@@ -76,9 +76,9 @@ public class ChuteScript : MonoBehaviour {
                 if (CombatScript.Armor != null) possible.Add(2);
                 if (CombatScript.Shield != null) possible.Add(3);
                 if (CombatScript.Helmet != null) possible.Add(4);
-                // The list is never empty here, because SetReward only kept this type if a slot
-                // was filled. An item unequipped between spawn and tap would leave it empty, and
-                // the index would throw.
+                // SetReward only kept this type if a slot was filled, but an ascension between
+                // spawn and tap empties every slot: then the crate holds nothing.
+                if (possible.Count == 0) break;
                 switch (possible[Random.Range(0, possible.Count)]) {
                     case 1:
                         PopupTextScript.ShowVersatileText(3, "Equipment drop!\n+1 Bonus to your Weapon.", 5);

@@ -649,8 +649,8 @@ public class CombatScript : MonoBehaviour, IPointerClickHandler
         SetSkillText();
 
         // The hero's equipment images are only assigned once a hero has been created. Before that,
-        // the equipment display is skipped.
-        if (WeaponImage != null)
+        // the equipment display is skipped. The shield image is the one every hero has.
+        if (ShieldImage != null)
         {
             SetEquipment();
         }
